@@ -14,6 +14,34 @@ namespace Web.Enhancements.Rest
     }
 
 
+    /// <summary>
+    /// Base for formatters that are created by type through Activator and then initialized with
+    /// the method whose parameters they format.
+    /// </summary>
+    [Serializable]
+    abstract class ParameterFormatter : IParameterFormatter
+    {
+        protected MethodInfo methodInfo;
+
+        protected ParameterFormatter() { }
+
+        public abstract void Initialize(MethodInfo initializer);
+
+        public abstract string FormatParameters(object[] parameters);
+
+        /// <summary>
+        /// The type needs a public parameterless constructor. Initialize runs before the instance
+        /// is returned.
+        /// </summary>
+        public static ParameterFormatter CreateInstance(Type type, MethodInfo initializer)
+        {
+            ParameterFormatter instance = (ParameterFormatter)Activator.CreateInstance(type);
+            instance.Initialize(initializer);
+            return instance;
+        }
+    }
+
+
     [Serializable]
     class ParameterJSFormatter : ParameterFormatter
     {

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.SessionState;
 using System.Web.Script.Serialization;
 using Web.Enhancements.Rest.Filters;
-using Web.Enhancements.Configuration;
 
 namespace Web.Enhancements.Rest
 {

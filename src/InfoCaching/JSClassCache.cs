@@ -30,7 +30,7 @@ namespace Web.Enhancements.Rest.InfoCaching
 
                 // The storage location is read from settings on every access, so get and set
                 // always use the same store.
-                if (WebRestSettings.Current.InfoCacheLocation == ClassMethodInfoCacheLocation.Cache)
+                if (WebRestSettings.Current.InfoCacheLocation == ClassMethodInfoCacheLocation.ApplicationCache)
                 {
                     result = HttpRuntime.Cache.Get(MemorySlotName);
                     if (result == null)
@@ -66,7 +66,7 @@ namespace Web.Enhancements.Rest.InfoCaching
 
             set
             {
-                if (WebRestSettings.Current.InfoCacheLocation == ClassMethodInfoCacheLocation.Cache)
+                if (WebRestSettings.Current.InfoCacheLocation == ClassMethodInfoCacheLocation.ApplicationCache)
                 {
                     HttpRuntime.Cache.Insert(
                         MemorySlotName

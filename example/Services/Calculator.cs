@@ -1,0 +1,24 @@
+using Web.Enhancements.Rest;
+
+namespace Example.Services
+{
+    /// <summary>
+    /// The example's service: its methods are called through Example/Services/Calculator.rest, or
+    /// through the alias Demo/Calc.rest that web.config gives it.
+    /// </summary>
+    public class Calculator : IWebRestService
+    {
+        [WebRestMethod]
+        public int Add(int a, int b)
+        {
+            return a + b;
+        }
+
+        [WebRestMethod]
+        [DefaultHttpGet]
+        public string Hello()
+        {
+            return "Hello from Calculator";
+        }
+    }
+}
