@@ -34,7 +34,8 @@ namespace Web.Enhancements.Rest
 
       if (String.Compare(extension, WebRestSettings.Current.RestFileExtension, true) == 0) {
       	//Parse the target method from query string of rest request
-      	string queryString = context.Request.QueryString.ToString();
+      	// The raw query keeps repeated keys apart, which QueryString.ToString() does not under every host.
+      	string queryString = context.Request.Url.Query.TrimStart('?');
       	int posAnd = queryString.IndexOf("&");
       	int posEql = queryString.IndexOf("=");
       

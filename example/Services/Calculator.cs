@@ -1,3 +1,4 @@
+using System;
 using Web.Enhancements.Rest;
 
 namespace Example.Services
@@ -19,6 +20,19 @@ namespace Example.Services
         public string Hello()
         {
             return "Hello from Calculator";
+        }
+
+        [WebRestMethod]
+        [DefaultHttpPost]
+        public string Posted()
+        {
+            return "Posted to Calculator";
+        }
+
+        [WebRestMethod]
+        public string Fail()
+        {
+            throw new InvalidOperationException("Calculator failed on purpose");
         }
     }
 }
