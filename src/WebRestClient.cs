@@ -6,6 +6,7 @@ using System.Web;
 using Web.Enhancements.Rest.Templates;
 using System.Web.UI;
 
+[assembly: WebResource("Web.Enhancements.Rest.RestClientJSRelease.js", "application/x-javascript")]
 
 namespace Web.Enhancements.Rest
 {
@@ -274,7 +275,7 @@ namespace Web.Enhancements.Rest
                 page.ClientScript.RegisterClientScriptInclude(type.FullName, 
                                                               WebRestClient.GetUrlFunctionCall2(typeof(WebRestExplorer), 
                                                               "RenderClass", 
-                                                              string.Format("typeName={0}", typeAsString)));
+                                                              string.Format("typeName={0}", HttpUtility.UrlEncode(typeAsString))));
             }
         }
 

@@ -122,7 +122,7 @@ namespace Web.Enhancements.Rest
             if (TypeConfig.IncludeNamespaceOnClientSide)
             {
                 sb.AppendFormat("webRestExplorer.registerNS('{0}');\n", TypeConfig.AliasNamespace);
-                sb.AppendFormat("{0}.{1} = function {1}() {{}};\n", TypeConfig.AliasNamespace, type.Name);
+                sb.AppendFormat("{0} = function {1}() {{}};\n", TypeConfig.AliasName, type.Name);
             }
             else
             {

@@ -64,7 +64,7 @@ namespace Web.Enhancements.Rest.WebControls
             {
                 // The named assembly must load and the class must have a public parameterless
                 // constructor. Any failure here aborts rendering of the page.
-                locType = System.Activator.CreateInstance(item.Assembly, item.FullClassName).GetType();
+                locType = System.Activator.CreateInstance(item.Assembly, item.FullClassName).Unwrap().GetType();
                 WebRestClient.RegisterJSClient(locType);
             }
 
