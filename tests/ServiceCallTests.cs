@@ -144,11 +144,19 @@ namespace Web.Enhancements.Rest.Tests
         }
 
         [Fact]
-        public void ExceptionAnswers500WithMessageOnly()
+        public void ExceptionAnswersItsStatusAndMessageOnly()
         {
-            HttpResponseMessage response = Send(HttpMethod.Get, Services + "Calculator.rest?Fail");
-            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-            Assert.Equal("Calculator failed on purpose", response.Content.ReadAsStringAsync().Result);
+            HttpResponseMessage failed = Send(HttpMethod.Get, Services + "Calculator.rest?Fail");
+            Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
+            Assert.Equal("Calculator failed on purpose", failed.Content.ReadAsStringAsync().Result);
+
+            HttpResponseMessage badRequest = Send(HttpMethod.Get, Services + "Calculator.rest?Divide&a=1&b=0");
+            Assert.Equal(HttpStatusCode.BadRequest, badRequest.StatusCode);
+            Assert.Equal("Cannot divide by zero", badRequest.Content.ReadAsStringAsync().Result);
+
+            HttpResponseMessage unbound = Send(HttpMethod.Get, Services + "Binding.rest?Unbound&order=x");
+            Assert.Equal(HttpStatusCode.InternalServerError, unbound.StatusCode);
+            Assert.Equal("The parameters of method Unbound cannot be read from this request.", unbound.Content.ReadAsStringAsync().Result);
         }
 
         [Fact]

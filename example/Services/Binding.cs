@@ -54,6 +54,15 @@ namespace Example.Services
                 count, ratio, flag, when, color, string.Join(",", ids), note);
         }
 
+        /// <summary>
+        /// Names no body parameter, so no reader can bind its class argument.
+        /// </summary>
+        [WebRestMethod]
+        public string Unbound(Order order)
+        {
+            return order.ToString();
+        }
+
         [WebRestMethod]
         [HttpBodyParameter(ParameterName = "order", ConversionHint = ParameterConversionHint.Json)]
         public string JsonOrder(Order order)

@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using Web.Enhancements.Rest;
 
 namespace Example.Services
@@ -27,6 +28,14 @@ namespace Example.Services
         public string Posted()
         {
             return "Posted to Calculator";
+        }
+
+        [WebRestMethod]
+        public int Divide(int a, int b)
+        {
+            if (b == 0)
+                throw new HttpException(400, "Cannot divide by zero");
+            return a / b;
         }
 
         [WebRestMethod]
