@@ -25,8 +25,7 @@ namespace Web.Enhancements.Rest.Tests
 
         private HttpResponseMessage Get(string path)
         {
-            using (HttpClient client = host.NewClient())
-                return client.GetAsync(host.BaseUrl + path).Result;
+            return host.Send(HttpMethod.Get, path);
         }
 
         private static string RenderClassUrl(Type type)

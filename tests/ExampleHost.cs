@@ -63,6 +63,23 @@ namespace Web.Enhancements.Rest.Tests
         }
 
         /// <summary>
+        /// Sends one request to the example, on the given client (to keep its cookies) or on a new one.
+        /// </summary>
+        public HttpResponseMessage Send(HttpMethod method, string path, HttpContent content = null, HttpClient client = null)
+        {
+            HttpClient used = client ?? NewClient();
+            try
+            {
+                return used.SendAsync(new HttpRequestMessage(method, BaseUrl + path) { Content = content }).Result;
+            }
+            finally
+            {
+                if (client == null)
+                    used.Dispose();
+            }
+        }
+
+        /// <summary>
         /// nginx takes the port and FastCGI the one after it, so both must be free.
         /// </summary>
         private static int FreePortPair()

@@ -26,7 +26,7 @@ namespace Web.Enhancements.Rest.Tests
 
         private HttpResponseMessage Send(HttpClient client, HttpMethod verb, string path)
         {
-            return client.SendAsync(new HttpRequestMessage(verb, host.BaseUrl + path)).Result;
+            return host.Send(verb, path, null, client);
         }
 
         private HttpClient SignedIn(string user)

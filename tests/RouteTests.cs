@@ -19,8 +19,7 @@ namespace Web.Enhancements.Rest.Tests
 
         private HttpResponseMessage Send(HttpMethod method, string path)
         {
-            using (HttpClient client = host.NewClient())
-                return client.SendAsync(new HttpRequestMessage(method, host.BaseUrl + path)).Result;
+            return host.Send(method, path);
         }
 
         private string Body(HttpMethod method, string path)

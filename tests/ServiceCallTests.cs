@@ -22,16 +22,7 @@ namespace Web.Enhancements.Rest.Tests
 
         private HttpResponseMessage Send(HttpMethod method, string path, HttpContent content = null, HttpClient client = null)
         {
-            HttpClient used = client ?? host.NewClient();
-            try
-            {
-                return used.SendAsync(new HttpRequestMessage(method, host.BaseUrl + path) { Content = content }).Result;
-            }
-            finally
-            {
-                if (client == null)
-                    used.Dispose();
-            }
+            return host.Send(method, path, content, client);
         }
 
         private string Body(HttpMethod method, string path, HttpContent content = null)
