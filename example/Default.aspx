@@ -30,6 +30,8 @@
         <p>Sum: <span id="sum"></span></p>
         <p>Greeting: <span id="greeting"></span></p>
         <p>Error: <span id="error"></span></p>
+        <p><button type="button" id="divide" onclick="Demo.Calc.Divide(84, 2, function (data) { document.getElementById('quotient').innerHTML = data; })">Divide 84 by 2</button>
+            Quotient: <span id="quotient"></span> Clicked at: <span id="position"></span></p>
 
         <ul>
             <li><a id="urlLink" href="<%= WebRestClient.GetUrlFunctionCall(typeof(Calculator), "Add", 2, 3) %>">Add 2 and 3 (URL)</a></li>

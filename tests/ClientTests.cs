@@ -60,6 +60,8 @@ namespace Web.Enhancements.Rest.Tests
                     Assert.Contains("<span id=\"sum\">42</span>", dom);
                     Assert.Contains("<span id=\"greeting\">Hello from Calculator</span>", dom);
                     Assert.Contains("<span id=\"error\">Calculator failed on purpose</span>", dom);
+                    Assert.Contains("<span id=\"quotient\">42</span>", dom);
+                    Assert.Contains("<span id=\"position\">55,66</span>", dom);
                     Assert.Contains("href=\"/Demo/Calc.rest?Add&amp;a=2&amp;b=3\"", dom);
                     Assert.Contains("href=\"javascript:Demo.Calc.Add(4,5);\"", dom);
                     Assert.Contains("href=\"/Demo/Calc.rest?Add&amp;a=6&amp;b=7\"", dom);

@@ -9,4 +9,8 @@ window.onload = function () {
         document.getElementById("greeting").innerHTML = data;
     });
     Demo.Calc.Fail();
+    // A click at a known place on the button, whose proxy records where it was clicked.
+    document.getElementById("divide").dispatchEvent(new MouseEvent("click", { bubbles: true, clientX: 55, clientY: 66 }));
+    var position = webRestExplorer.currentPosition;
+    document.getElementById("position").innerHTML = position.x + "," + position.y;
 };

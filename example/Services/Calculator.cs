@@ -30,7 +30,8 @@ namespace Example.Services
             return "Posted to Calculator";
         }
 
-        [WebRestMethod]
+        // Its proxy records the mouse position of the click that calls it in webRestExplorer.currentPosition.
+        [WebRestMethod(true)]
         public int Divide(int a, int b)
         {
             if (b == 0)
