@@ -182,10 +182,8 @@ namespace Web.Enhancements.Rest
 
                     // If not found, go through the AppDomain to satisfy types in assemblies that have
                     // not yet been loaded.  Note also that alias may be mapped to the full type name via configuration.
-                    if (result == null)
+                    if (t == null)
                     {
-                        // result is still null here, so this search always runs and replaces
-                        // whatever Type.GetType found.
                         t = TryAllDomainAssemblies(className);
                         if (t == (Type)null)
                         {

@@ -201,7 +201,7 @@ namespace Web.Enhancements.Rest
 
         object DeserializeDataContract(string json, Type targetType)
         {
-            MemoryStream ms = new MemoryStream(Encoding.Default.GetBytes(json));
+            MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(json));
             DataContractJsonSerializer js = new DataContractJsonSerializer(targetType);
             object oo = js.ReadObject(ms);
             ms.Close();
@@ -226,12 +226,11 @@ namespace Web.Enhancements.Rest
         }
 
         /// <summary>
-        /// Turns the string into bytes with Encoding.Default so the stream-based overload can parse
-        /// it.
+        /// Turns the string into UTF-8 bytes so the stream-based overload can parse it.
         /// </summary>
         object DeserializeFromXml(string data, Type targetType)
         {
-            byte[] jsonData = Encoding.Default.GetBytes(data);
+            byte[] jsonData = Encoding.UTF8.GetBytes(data);
             Stream stream = new MemoryStream(jsonData);
 
             object o = DeserializeFromXml(stream, targetType);

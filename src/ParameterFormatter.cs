@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Reflection;
@@ -89,8 +90,12 @@ namespace Web.Enhancements.Rest
                         case "DateSpan":
                             strBuilder.AppendFormat("'{0}',", item.ToString());
                             break;
+                        // JavaScript spells its booleans in lower case.
+                        case "Boolean":
+                            strBuilder.AppendFormat("{0},", item.ToString().ToLower());
+                            break;
                         default:
-                            strBuilder.AppendFormat("{0},", item.ToString());
+                            strBuilder.AppendFormat("{0},", Convert.ToString(item, CultureInfo.InvariantCulture));
                             break;
                     }
                 }
@@ -167,14 +172,14 @@ namespace Web.Enhancements.Rest
                             itemValue = System.Web.HttpUtility.UrlEncode(item.ToString());
                             break;
                         default:
-                            itemValue = item.ToString();
+                            itemValue = Convert.ToString(item, CultureInfo.InvariantCulture);
                             break;
                     }
                 }
                 else
                 {
                     // Non-primitive values are URL-encoded from ToString(). Numeric primitives are
-                    // written unencoded because their ToString() output is taken to need no
+                    // written unencoded because their invariant-culture text is taken to need no
                     // escaping.
                     itemValue = System.Web.HttpUtility.UrlEncode(item.ToString());
                 }

@@ -90,10 +90,10 @@ namespace Web.Enhancements.Rest
 
 
                 // Each repeated value of the name becomes one element, e.g. ids=1&ids=2 gives a
-                // two-element array.
+                // two-element array, and a missing name an empty one.
                 if (pi.ParameterType.IsArray)
                 {
-                    string[] array = collection.GetValues(pi.Name);
+                    string[] array = collection.GetValues(pi.Name) ?? new string[0];
                     Type elementType = pi.ParameterType.GetElementType();
                     Array typedArray = Array.CreateInstance(elementType, array.Length);
                     for (int j = 0; j < array.Length; ++j)

@@ -40,8 +40,16 @@ namespace Web.Enhancements.Rest
             {
                 // Example: ApplicationPath "/" with "~/A/B.rest?M" gives "//A/B.rest?M", which the
                 // check below collapses to "/A/B.rest?M". Under "/app" it gives "/app/A/B.rest?M".
+                // Double slashes are collapsed in the path only; the query from '?' on stays as it is.
                 // A "~" URL needs the current request, so it throws outside one.
                 string newUrl = "";
+                string query = "";
+                int queryStart = originalUrl.IndexOf('?');
+                if (queryStart != -1)
+                {
+                    query = originalUrl.Substring(queryStart);
+                    originalUrl = originalUrl.Substring(0, queryStart);
+                }
                 if (System.Web.HttpContext.Current != null)
                     newUrl = System.Web.HttpContext.Current.Request.ApplicationPath + originalUrl.Substring(1).Replace("//", "/");
                 else
@@ -49,9 +57,9 @@ namespace Web.Enhancements.Rest
 
                 // *** Just to be sure fix up any double slashes
                 if (newUrl.StartsWith("//"))
-                    return newUrl.Replace("//", "/");
+                    return newUrl.Replace("//", "/") + query;
                 else
-                    return newUrl;
+                    return newUrl + query;
             }
 
             return originalUrl;

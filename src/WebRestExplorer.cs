@@ -47,9 +47,9 @@ namespace Web.Enhancements.Rest
             string fullTypeName = TypeMapper.ExtractFullTypeName(typeName, out assemblyName);
 
 
-            // The cache is checked before the type is loaded or validated. The key holds only the
-            // full name, so the same name from two assemblies shares one entry.
-            string key = JSClassCache.CreateKey(fullTypeName);
+            // The cache is checked before the type is loaded or validated. The key holds the type
+            // name as requested, with its assembly, so the same name from two assemblies is kept apart.
+            string key = JSClassCache.CreateKey(typeName);
 
             if (JSClassCache.Current.ContainsKey(key))
             {

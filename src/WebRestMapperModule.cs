@@ -42,7 +42,7 @@ namespace Web.Enhancements.Rest
       	// Rewrites when the query has no '=', or when the first '&' comes before the first '=';
       	// for example "Get&a=1" becomes "method=Get&a=1".
       	if( (posAnd < posEql && posEql > -1 && posAnd > -1 ) || (posEql == -1 && posAnd == -1) || (posEql == -1 && posAnd > -1) ) {
-      	  context.Context.RewritePath(context.Request.Path, context.Request.PathInfo, string.Format("method={0}", queryString));
+      	  context.Context.RewritePath(context.Request.FilePath, context.Request.PathInfo, string.Format("method={0}", queryString));
       	}
       }
     }

@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Web;
 using Web.Enhancements.Rest.Help;
 using Xunit;
@@ -71,6 +73,30 @@ namespace Web.Enhancements.Rest.Tests
             finally
             {
                 Directory.Delete(profile, true);
+            }
+        }
+
+        [Fact]
+        public void CallStringsKeepArgumentsUnderADecimalCommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("Example.Services.Binding.Describe(3,1.5,true);",
+                    WebRestClient.GetJSClientFunctionCallUnwrapped(typeof(Example.Services.Binding), "Describe", 3, 1.5, true));
+
+                // GetUrlFunctionCall's query, from its formatter, which needs no page around it.
+                Type formatterType = typeof(WebRestClient).Assembly.GetType("Web.Enhancements.Rest.ParameterUrlFormatter");
+                object formatter = formatterType.GetMethod("CreateInstance").Invoke(null, new object[] { typeof(Example.Services.Binding).GetMethod("Describe") });
+                string query = (string)formatterType.GetMethod("FormatParameters").Invoke(formatter,
+                    new object[] { new object[] { 3, 1.5, true, "2026-12-13", Example.Services.Color.Blue, 7, "hi" } });
+                Assert.Equal("count=3 ratio=1.5 flag=True when=2026-12-13 color=Blue ids=7 note=hi",
+                    Get("/Example/Services/Binding.rest?Describe&" + query).Content.ReadAsStringAsync().Result);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

@@ -27,12 +27,17 @@ namespace Web.Enhancements.Rest.Tests
 
             int port = FreePortPair();
             BaseUrl = "http://127.0.0.1:" + port;
-            script = Process.Start(new ProcessStartInfo("bash", "example/run.sh " + port)
+            ProcessStartInfo start = new ProcessStartInfo("bash", "example/run.sh " + port)
             {
                 WorkingDirectory = root,
                 UseShellExecute = false,
                 RedirectStandardOutput = true
-            });
+            };
+            // The POSIX locale of a server that sets none, where Mono's default code page is ASCII.
+            start.EnvironmentVariables["LANG"] = "C";
+            start.EnvironmentVariables.Remove("LC_ALL");
+            start.EnvironmentVariables.Remove("LC_CTYPE");
+            script = Process.Start(start);
 
             DateTime deadline = DateTime.Now.AddSeconds(180);
             while (true)

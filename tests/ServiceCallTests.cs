@@ -48,6 +48,7 @@ namespace Web.Enhancements.Rest.Tests
             Assert.Equal("42", Body(HttpMethod.Get, Services + "Calculator.rest?Add&a=2&b=40"));
             Assert.Equal("5", Body(HttpMethod.Get, Services + "Calculator.rest?method=Add&a=2&b=3"));
             Assert.Equal("7", Body(HttpMethod.Get, Services + "calculator.rest?aDD&a=3&b=4"));
+            Assert.Equal("42", Body(HttpMethod.Get, Services + "Calculator.rest/extra?Add&a=2&b=40"));
             Assert.Equal(HttpStatusCode.NotFound, Send(HttpMethod.Get, Services + "Calculator.rest?Subtract&a=1").StatusCode);
         }
 
@@ -72,6 +73,8 @@ namespace Web.Enhancements.Rest.Tests
             Assert.Equal("count=4 ratio=0.25 flag=False when=2025-01-02 color=Green ids=5 note=hi",
                 Body(HttpMethod.Post, Services + "Binding.rest?Describe",
                     Form("count=4&ratio=0.25&flag=false&when=2025-01-02&color=Green&ids=5&note=hi")));
+            Assert.Equal("count=3 ratio=1.5 flag=True when=2026-12-13 color=Blue ids= note=none",
+                Body(HttpMethod.Get, Services + "Binding.rest?Describe&count=3&ratio=1.5&flag=true&when=2026-12-13&color=Blue"));
 
             HttpResponseMessage missing = Send(HttpMethod.Get, Services + "Binding.rest?Describe&ratio=1&flag=true&when=2026-01-01&color=Red&ids=1");
             Assert.Equal(HttpStatusCode.InternalServerError, missing.StatusCode);
@@ -84,7 +87,9 @@ namespace Web.Enhancements.Rest.Tests
             string binding = Services + "Binding.rest?";
             Assert.Equal("2 x tea", Body(HttpMethod.Post, binding + "JsonOrder", Text("{\"Item\":\"tea\",\"Quantity\":2}", "application/json")));
             Assert.Equal("3 x tea", Body(HttpMethod.Post, binding + "ContractOrder", Text("{\"item\":\"tea\",\"quantity\":3}", "application/json")));
+            Assert.Equal("3 x th\u00e9", Body(HttpMethod.Post, binding + "ContractOrder", Text("{\"item\":\"th\u00e9\",\"quantity\":3}", "application/json")));
             Assert.Equal("4 x tea", Body(HttpMethod.Post, binding + "XmlOrder", Text("<Order><Item>tea</Item><Quantity>4</Quantity></Order>", "text/xml")));
+            Assert.Equal("4 x th\u00e9", Body(HttpMethod.Post, binding + "XmlOrder", Form("order=" + Uri.EscapeDataString("<Order><Item>th\u00e9</Item><Quantity>4</Quantity></Order>"))));
             Assert.Equal("5 x tea", Body(HttpMethod.Post, binding + "AnyOrder", Text("<Order><Item>tea</Item><Quantity>5</Quantity></Order>", "text/xml")));
             Assert.Equal("6 x tea", Body(HttpMethod.Post, binding + "AnyOrder", Text("{\"Item\":\"tea\",\"Quantity\":6}", "application/json")));
             Assert.Equal("QUIET", Body(HttpMethod.Post, binding + "Shout", Text("quiet", "text/plain")));

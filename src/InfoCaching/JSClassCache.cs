@@ -7,8 +7,8 @@ using Web.Enhancements.Rest.InfoCaching;
 namespace Web.Enhancements.Rest.InfoCaching
 {
     /// <summary>
-    /// Maps lower-cased class full names to their generated JavaScript clients and is shared across
-    /// requests.
+    /// Maps lower-cased class names, as requested with their assembly, to their generated JavaScript
+    /// clients and is shared across requests.
     /// </summary>
     [Serializable]
     class JSClassCache : Dictionary<string, string>
