@@ -83,7 +83,7 @@ namespace Web.Enhancements.Rest.InfoCaching {
                     // Any other non-empty value other than "None" is read as a list split on ';'
                     // or ','; for example "a;b,c" gives a, b and c.
                     CacheParameters.VaryByParamItems.AddRange(
-                        webRestCacheAttribute.VaryByParam.Split(';', ','));
+                        CacheParameters.VaryByParam.Split(';', ','));
                 }
             }
 
