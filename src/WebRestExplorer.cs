@@ -178,7 +178,7 @@ namespace Web.Enhancements.Rest
             //Track the mouse position in the browser - only if an attribute to that effect is attached
             if (handleClientMousePosition)
             {
-                sb.Append("  var oEvent=window.event;if(oEvent==null){oEvent=window.event;if(oEvent==null){if(arguments.callee.caller!=null)oEvent=arguments.callee.caller.arguments[0];}}if (oEvent!=null){lastEvent=oEvent;webRestExplorer.calculateCurrentPosition(oEvent);}\n");
+                sb.Append("  var oEvent=window.event;if(oEvent==null){if(arguments.callee.caller!=null)oEvent=arguments.callee.caller.arguments[0];}if (oEvent!=null){lastEvent=oEvent;webRestExplorer.calculateCurrentPosition(oEvent);}\n");
             }
             sb.AppendFormat("  webRestExplorer.getDataFromServer(\"{0}", WebRestClient.GetUrlFunctionCall2(TypeConfig.AliasName, mInfo.Name, "", TypeConfig.ReplaceDotWithPathSeparator));
             foreach (ParameterInfo pInfo in pList)
