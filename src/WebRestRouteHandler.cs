@@ -204,6 +204,12 @@ namespace Web.Enhancements.Rest
                     {
                         newQueryString = newQueryString.Substring(endOfPath + 1);
                     }
+                    else
+                    {
+                        // The class token is the last one, so no method follows it: the method leads the
+                        // query, and the other values come from the route values stashed below.
+                        newQueryString = "method=" + HttpUtility.UrlEncode(queryStringParams["method"]);
+                    }
                 }
                 newVirtualPath.Append(newQueryString);
 
@@ -215,7 +221,7 @@ namespace Web.Enhancements.Rest
 
         /// <summary>
         /// Keys are case-insensitive; a part without '=' is added under a null name, and only the
-        /// first '=' in a part splits name from value.
+        /// first '=' in a part splits name from value. Names and values are URL-decoded.
         /// </summary>
         private NameValueCollection ParseQueryString(string queryString)
         {
@@ -258,7 +264,7 @@ namespace Web.Enhancements.Rest
                     val = queryString.Substring(startOfName, i - startOfName);
                 }
 
-                result.Add(name, val);
+                result.Add(HttpUtility.UrlDecode(name), HttpUtility.UrlDecode(val));
 
                 // A trailing '&' adds one more empty, nameless entry because the loop ends before
                 // another part would be read.

@@ -40,6 +40,7 @@ namespace Web.Enhancements.Rest.Tests
         public void MethodRouteReachesItsMethod()
         {
             Assert.Equal("Hello, Ann", Body(HttpMethod.Get, "/greet/Ann"));
+            Assert.Equal("Hello, Ann Lee", Body(HttpMethod.Get, "/greet/Ann%20Lee"));
         }
 
         [Fact]

@@ -48,6 +48,9 @@ namespace Web.Enhancements.Rest.Tests
             // Without it, ns0, ns1, ... form the path up to the first missing token.
             Assert.Equal("~/Shop/Api/Orders.rest?id=5",
                 Substitute("/orders/5", new { ns0 = "Shop", ns1 = "Api", ns3 = "Skipped", @class = "Orders", id = "5" }));
+            // When the class token comes last, the method still leads the query and nothing else is repeated.
+            Assert.Equal("~/Shop/Api/Orders.rest?method=Get",
+                Substitute("/orders/5/Get", new { id = "5", method = "Get", @namespace = "Shop.Api", @class = "Orders" }));
 
             NameValueCollection parsed = (NameValueCollection)CallPrivate("ParseQueryString", "a=b=c&flag&x=");
             Assert.Equal("b=c", parsed["a"]);
