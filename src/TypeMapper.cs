@@ -167,7 +167,7 @@ namespace Web.Enhancements.Rest
         {
             string result = "";
             assemblyName = "";
-            WebRestClassConfiguration typeInfo = WebRestClassConfigurationExtension.Find(WebRestSettings.Current.TypeMappings, alias);
+            WebRestClassConfiguration typeInfo = WebRestSettings.Current.TypeMappings.Find(alias);
             if (typeInfo != null)
             {
                 result = typeInfo.FullName;
@@ -182,9 +182,9 @@ namespace Web.Enhancements.Rest
         /// </summary>
         public static string TranslateFromType(string classFullName, string assemblyName)
         {
-            if (WebRestClassConfigurationExtension.Contains(WebRestSettings.Current.TypeMappings, classFullName, assemblyName))
+            if (WebRestSettings.Current.TypeMappings.Contains(classFullName, assemblyName))
             {
-                return WebRestClassConfigurationExtension.Find(WebRestSettings.Current.TypeMappings, classFullName, assemblyName).AliasName;
+                return WebRestSettings.Current.TypeMappings.Find(classFullName, assemblyName).AliasName;
             }
 
             // Not found return the full type name

@@ -114,7 +114,7 @@ namespace Web.Enhancements.Rest
 
             // Unmapped types fall back to a configuration built from the type's own name and
             // assembly.
-            TypeConfig = WebRestClassConfigurationExtension.Find(WebRestSettings.Current.TypeMappings, type.FullName, type.Assembly.FullName);
+            TypeConfig = WebRestSettings.Current.TypeMappings.Find(type.FullName, type.Assembly.FullName);
             if (TypeConfig == null)
                 TypeConfig = new WebRestClassConfiguration(type.FullName, type.Assembly.FullName);
 
