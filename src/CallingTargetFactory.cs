@@ -135,7 +135,7 @@ namespace Web.Enhancements.Rest
                 }
 
                 // Raise an HTTP exception when the method is not found.
-                if (methodInfo == (MethodInfo)null)
+                if (methodInfo == null)
                 {
                     // Reaching here means no tagged method matched, so the request is answered as
                     // 404 and nothing is cached, leaving the lookup to repeat on the next request.
@@ -185,7 +185,7 @@ namespace Web.Enhancements.Rest
                     if (t == null)
                     {
                         t = TryAllDomainAssemblies(className);
-                        if (t == (Type)null)
+                        if (t == null)
                         {
                             // Load remaining assemblies that we have not tried because they have not been loaded
                             foreach (string assemblyFullQualifiedName in WebRestSettings.Current.AssureAssemblies)
@@ -198,7 +198,7 @@ namespace Web.Enhancements.Rest
                             t = TryAllDomainAssemblies(className);
                         }
                         // Raise an exception in case we did not get it resolved this time
-                        if (t == (Type)null)
+                        if (t == null)
                         {
                             throw new HttpException((int)HttpStatusCode.NotFound, ErrorMessages.ResourceManager.GetString("FailedToResolveTypeAssemblyNotFound"));
                         }
@@ -264,7 +264,7 @@ namespace Web.Enhancements.Rest
                 // Case-insensitive match; the first loaded assembly that contains the name wins,
                 // so duplicate names resolve in AppDomain load order.
                 t = assembly.GetType(className, false, true);
-                if (t != (Type)null)
+                if (t != null)
                     break;
             }
             return t;

@@ -64,7 +64,7 @@ namespace Web.Enhancements.Rest
             {
                 // Parsing ignores case, but an unknown value throws and fails the whole section
                 // load.
-                InfoCacheLocation = (ClassMethodInfoCacheLocation)Enum.Parse((typeof(ClassMethodInfoCacheLocation)), XmlData.GetAttribute("cacheLocation").Trim(), true);
+                InfoCacheLocation = (ClassMethodInfoCacheLocation)Enum.Parse(typeof(ClassMethodInfoCacheLocation), XmlData.GetAttribute("cacheLocation").Trim(), true);
             }
             else
             {

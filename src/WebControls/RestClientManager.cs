@@ -81,7 +81,7 @@ namespace Web.Enhancements.Rest.WebControls
                 // included, even if its path differs.
                 if (!this.Page.ClientScript.IsClientScriptIncludeRegistered(item.Name))
                 {
-                    this.Page.ClientScript.RegisterClientScriptInclude((this.Page.GetType()), item.Name, item.Path);
+                    this.Page.ClientScript.RegisterClientScriptInclude(this.Page.GetType(), item.Name, item.Path);
                 }
             }
 
