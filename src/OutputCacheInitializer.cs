@@ -19,22 +19,17 @@ namespace Web.Enhancements.Rest
             HttpCachePolicy cache = context.Response.Cache;
             if (cacheSettings.Enabled && cacheSettings.Duration > 0)
             {
-                //cache parameters
-                int localDuration = cacheSettings.Duration;
-                System.Collections.Generic.List<string> localVaryByParam = cacheSettings.VaryByParamItems;
-                OutputCacheLocation localLocation = cacheSettings.Location;
-
                 //other consts for caching
                 HttpCacheability localHttpCacheability = HttpCacheability.Server;
 
                 System.Diagnostics.Trace.WriteLine(
                     String.Format("Setting up the REST-service cache for duration of {0} sec."
-                    , localDuration.ToString()
+                    , cacheSettings.Duration
                     )
                 );
                 // Downstream allows proxies and browsers to cache but turns off the server copy.
                 // An unknown location throws instead of silently not caching.
-                switch (localLocation)
+                switch (cacheSettings.Location)
                 {
                     case OutputCacheLocation.Any:
                         localHttpCacheability = HttpCacheability.Public;
@@ -60,26 +55,26 @@ namespace Web.Enhancements.Rest
                 }
                 cache.SetCacheability(localHttpCacheability);
                 // None sets only NoCache and gets no expiry or vary headers.
-                if (localLocation != OutputCacheLocation.None)
+                if (cacheSettings.Location != OutputCacheLocation.None)
                 {
-                    cache.SetExpires(context.Timestamp.AddSeconds((double)localDuration));
+                    cache.SetExpires(context.Timestamp.AddSeconds(cacheSettings.Duration));
                     // Duration is in seconds; for example, 86400 gives a max-age of one day.
-                    cache.SetMaxAge(new TimeSpan(0, 0, localDuration));
+                    cache.SetMaxAge(new TimeSpan(0, 0, cacheSettings.Duration));
                     cache.SetValidUntilExpires(true);
                     cache.SetLastModified(context.Timestamp);
 
                     // Varying by parameter only matters where the server keeps a copy, so Client
                     // and Downstream skip it. An empty list keeps one copy whatever the
                     // parameters, and names are trimmed, so " id" becomes "id".
-                    if ((localLocation != OutputCacheLocation.Client) && (localLocation != OutputCacheLocation.Downstream))
+                    if ((cacheSettings.Location != OutputCacheLocation.Client) && (cacheSettings.Location != OutputCacheLocation.Downstream))
                     {
-                        if (localVaryByParam.Count == 0)
+                        if (cacheSettings.VaryByParamItems.Count == 0)
                         {
                             cache.VaryByParams.IgnoreParams = true;
                         }
                         else
                         {
-                            foreach (string param in localVaryByParam)
+                            foreach (string param in cacheSettings.VaryByParamItems)
                             {
                                 cache.VaryByParams[param.Trim()] = true;
                             }

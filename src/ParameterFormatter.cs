@@ -50,10 +50,7 @@ namespace Web.Enhancements.Rest
 
         public static ParameterJSFormatter CreateInstance()
         {
-
-            ParameterJSFormatter instance = (ParameterJSFormatter)ParameterFormatter.CreateInstance(typeof(ParameterJSFormatter), null);
-
-            return instance;
+            return (ParameterJSFormatter)ParameterFormatter.CreateInstance(typeof(ParameterJSFormatter), null);
         }
 
         public override void Initialize(MethodInfo initializer)
@@ -124,10 +121,7 @@ namespace Web.Enhancements.Rest
 
         public static ParameterUrlFormatter CreateInstance(MethodInfo initializer)
         {
-
-            ParameterUrlFormatter instance = (ParameterUrlFormatter)ParameterFormatter.CreateInstance(typeof(ParameterUrlFormatter), initializer);
-
-            return instance;
+            return (ParameterUrlFormatter)ParameterFormatter.CreateInstance(typeof(ParameterUrlFormatter), initializer);
         }
 
         public override void Initialize(MethodInfo initializer)

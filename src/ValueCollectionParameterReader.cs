@@ -73,18 +73,15 @@ namespace Web.Enhancements.Rest
                 {
                     HttpBodyParameterReader hpr = new HttpBodyParameterReader(collection, ppContext);
                     String p = collection[pi.Name];
-                    object x = null;
                     if (p == null)
                     {
-                        x = hpr.Read(pi.ParameterType);
+                        values[i] = hpr.Read(pi.ParameterType);
                     }
                     else
                     {
-                        x = hpr.ReadFromString(p, pi.ParameterType);
+                        values[i] = hpr.ReadFromString(p, pi.ParameterType);
                     }
 
-                    values[i] = x;
-                
                     continue;
                 }
 

@@ -18,8 +18,7 @@ namespace Web.Enhancements.Rest
         /// </summary>
         public object Create(object parent, object configContext, XmlNode section)
         {
-            XmlElement handler = (XmlElement)section;
-            return new WebRestSettings(handler);
+            return new WebRestSettings((XmlElement)section);
         }
     }
 }
