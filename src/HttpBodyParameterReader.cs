@@ -178,9 +178,7 @@ namespace Web.Enhancements.Rest
                 throw new InvalidOperationException("The amount of data exceeds the maximum of 2Gb.");
 
             BinaryReader br = new BinaryReader(stream);
-            byte[] data = br.ReadBytes((int)stream.Length);
-
-            return data;
+            return br.ReadBytes((int)stream.Length);
         }
 
         /// <summary>
@@ -189,24 +187,23 @@ namespace Web.Enhancements.Rest
         string ConvertToString(Stream stream)
         {
             StreamReader sr = new StreamReader(stream);
-            string data = sr.ReadToEnd();
-            return data;
+            return sr.ReadToEnd();
         }
 
         object DeserializeFromJson(string jsonData, Type targetType)
         {
-            JavaScriptSerializer sr = new JavaScriptSerializer();
-            return sr.Deserialize(jsonData, targetType);
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            return serializer.Deserialize(jsonData, targetType);
         }
 
         object DeserializeDataContract(string json, Type targetType)
         {
             MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(json));
             DataContractJsonSerializer js = new DataContractJsonSerializer(targetType);
-            object oo = js.ReadObject(ms);
+            object result = js.ReadObject(ms);
             ms.Close();
             ms.Dispose();
-            return oo;
+            return result;
         }
 
         /// <summary>
@@ -220,9 +217,7 @@ namespace Web.Enhancements.Rest
             settings.DtdProcessing = DtdProcessing.Ignore;
             settings.XmlResolver = null;
             XmlReader reader = XmlReader.Create(data, settings);
-            object o = serializer.Deserialize(reader);
-
-            return o;
+            return serializer.Deserialize(reader);
         }
 
         /// <summary>
@@ -230,13 +225,13 @@ namespace Web.Enhancements.Rest
         /// </summary>
         object DeserializeFromXml(string data, Type targetType)
         {
-            byte[] jsonData = Encoding.UTF8.GetBytes(data);
-            Stream stream = new MemoryStream(jsonData);
+            byte[] xmlData = Encoding.UTF8.GetBytes(data);
+            Stream stream = new MemoryStream(xmlData);
 
-            object o = DeserializeFromXml(stream, targetType);
+            object result = DeserializeFromXml(stream, targetType);
 
             stream.Close();
-            return o;
+            return result;
         }
     }
 }

@@ -43,8 +43,8 @@ namespace Web.Enhancements.Rest
                 // The invocation target is stored in Items before the filters run, so filters and
                 // the handler can reach it. Items.Add throws if the key already exists for this
                 // request.
-                Object ri = CreateInvocationContext(context.Request.AppRelativeCurrentExecutionFilePath, context.Request.QueryString.ToString(), context.Request.HttpMethod);
-                context.Items.Add("WebRestHanlerInvocationTarget", ri); //pass invocation target object around via HttpContext!
+                Object invocationTarget = CreateInvocationContext(context.Request.AppRelativeCurrentExecutionFilePath, context.Request.QueryString.ToString(), context.Request.HttpMethod);
+                context.Items.Add("WebRestHanlerInvocationTarget", invocationTarget); //pass invocation target object around via HttpContext!
 
                 //Apply filters
                 foreach (IWebRestFilter item in WebRestServiceContext.Current.Filters)
