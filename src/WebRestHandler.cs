@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Web;
@@ -61,7 +62,7 @@ namespace Web.Enhancements.Rest
 
                 HttpException httpException = ex as HttpException;
                 context.Response.Clear();
-                context.Response.StatusCode = httpException != null ? httpException.GetHttpCode() : 500;
+                context.Response.StatusCode = httpException != null ? httpException.GetHttpCode() : (int)HttpStatusCode.InternalServerError;
                 context.Response.Write(ex.Message);
                 if (WebRestSettings.Current.IncludeExceptionDetailInErrors)
                     context.Response.Write("\n" + ex.ToString());

@@ -7,11 +7,11 @@ namespace Web.Enhancements.Rest.Filters
     public class WebRestFilterAttribute : Attribute, IWebRestFilterAttribute
     {
         /// <summary>
-        /// 255 is the largest Byte value, used as the priority when none is given.
+        /// The largest Byte value is the priority when none is given.
         /// </summary>
         public WebRestFilterAttribute()
         {
-            Priority = 255;
+            Priority = Byte.MaxValue;
         }
 
         public virtual Type FilterType
