@@ -26,9 +26,8 @@ namespace Web.Enhancements.Rest {
 
         public override string ToString() {
             if (Enabled) {
-                // Placeholder {0} is left out, so the type name given is never printed.
-                return String.Format("Cache: Duration: {1} sec; Location: {2}; VaryByParam: {3}.",
-                    this.GetType().Name, Duration.ToString(), Location.ToString(), VaryByParam);
+                return String.Format("Cache: Duration: {0} sec; Location: {1}; VaryByParam: {2}.",
+                    Duration.ToString(), Location.ToString(), VaryByParam);
             } else {
                 return "Cache: Disabled";
             }          

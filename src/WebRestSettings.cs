@@ -111,12 +111,10 @@ namespace Web.Enhancements.Rest
             AddAliasMapping(String.Format("base.{0}", baseClass.Name), baseClass.AssemblyQualifiedName, false);
 
             baseClass = typeof(HelpProvider);
-            // The format has no placeholder, so the alias is literally "base.help" and the class
-            // name argument is ignored.
-            AddAliasMapping(String.Format("base.help", baseClass.Name), baseClass.AssemblyQualifiedName, false);
+            AddAliasMapping("base.help", baseClass.AssemblyQualifiedName, false);
 
             baseClass = typeof(MetadataExplorer);
-            AddAliasMapping(String.Format("base.metadata", baseClass.Name), baseClass.AssemblyQualifiedName, false);
+            AddAliasMapping("base.metadata", baseClass.AssemblyQualifiedName, false);
         }
 
 
