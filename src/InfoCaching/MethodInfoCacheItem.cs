@@ -121,7 +121,7 @@ namespace Web.Enhancements.Rest.InfoCaching {
             }
 
             securityFilterAttributes = 
-                method.GetCustomAttributes(typeof(IWebRestFilterAttribute)).OrderBy(a => ((IWebRestFilterAttribute)a).Priority).ToArray(); ;
+                method.GetCustomAttributes(typeof(IWebRestFilterAttribute)).OrderBy(a => ((IWebRestFilterAttribute)a).Priority).ToArray();
             if (securityFilterAttributes != null) {
                 foreach (IWebRestFilterAttribute attribute in securityFilterAttributes) {
                     FilterAttributes.Add(attribute);

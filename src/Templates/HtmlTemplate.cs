@@ -43,28 +43,28 @@ namespace Web.Enhancements.Rest.Templates
             RenderControl(writer);
         }
 
-        public HttpSessionState Session
+        public new HttpSessionState Session
         {
             get
             {
                 return this.Context.Session;
             }
         }
-        public HttpRequest Request
+        public new HttpRequest Request
         {
             get
             {
                 return this.Context.Request;
             }
         }
-        public HttpResponse Response
+        public new HttpResponse Response
         {
             get
             {
                 return this.Context.Response;
             }
         }
-        public HttpApplicationState Application
+        public new HttpApplicationState Application
         {
             get
             {
@@ -81,21 +81,21 @@ namespace Web.Enhancements.Rest.Templates
                 return false;
             }
         }
-        public Cache Cache
+        public new Cache Cache
         {
             get
             {
                 return this.Context.Cache;
             }
         }
-        public TraceContext Trace
+        public new TraceContext Trace
         {
             get
             {
                 return this.Context.Trace;
             }
         }
-        public HttpServerUtility Server
+        public new HttpServerUtility Server
         {
             get { return this.Context.Server; }
         }
