@@ -77,7 +77,7 @@ namespace Web.Enhancements.Rest
             
             ParameterUrlFormatter pf = ParameterUrlFormatter.CreateInstance(restMethod);
             string qryVarParams = pf.FormatParameters(parameters);
-            return GetUrlFunctionCall2(type, methodName, qryVarParams);
+            return GetUrlFunctionCallWithQuery(type, methodName, qryVarParams);
         }
 
         public static string GetUrlFunctionCall<T>(string methodName, params object[] parameters)
@@ -89,7 +89,7 @@ namespace Web.Enhancements.Rest
         /// A configured mapping supplies the alias and the dot-replacement setting. Without one,
         /// the full type name is used and its dots become slashes.
         /// </summary>
-        internal static string GetUrlFunctionCall2(Type type, string methodName, string parameters)
+        internal static string GetUrlFunctionCallWithQuery(Type type, string methodName, string parameters)
         {
             string refTypeName = type.FullName;
             bool replaceDotWithPathSeparator = true;
@@ -101,7 +101,7 @@ namespace Web.Enhancements.Rest
                 replaceDotWithPathSeparator = restClass.ReplaceDotWithPathSeparator;
             }
 
-            return GetUrlFunctionCall2(refTypeName, methodName, parameters, replaceDotWithPathSeparator);
+            return GetUrlFunctionCallWithQuery(refTypeName, methodName, parameters, replaceDotWithPathSeparator);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace Web.Enhancements.Rest
         /// "~/Shop/Orders.rest?List&amp;id=5", before resolving. The method name is a bare query
         /// key ahead of the arguments. parameters must not be null because its Length is read.
         /// </summary>
-        internal static string GetUrlFunctionCall2(string translatedAliasTypeName, string methodName, string parameters, bool replaceDotWithPathSeparator)
+        internal static string GetUrlFunctionCallWithQuery(string translatedAliasTypeName, string methodName, string parameters, bool replaceDotWithPathSeparator)
         {
             if (replaceDotWithPathSeparator)
                 translatedAliasTypeName = translatedAliasTypeName.Replace('.', '/');
@@ -281,7 +281,7 @@ namespace Web.Enhancements.Rest
             {
                 string typeAsString = Convert.ToBase64String(Encoding.Default.GetBytes(type.AssemblyQualifiedName));
                 page.ClientScript.RegisterClientScriptInclude(type.FullName, 
-                                                              WebRestClient.GetUrlFunctionCall2(typeof(WebRestExplorer), 
+                                                              WebRestClient.GetUrlFunctionCallWithQuery(typeof(WebRestExplorer), 
                                                               "RenderClass", 
                                                               string.Format("typeName={0}", HttpUtility.UrlEncode(typeAsString))));
             }

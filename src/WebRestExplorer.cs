@@ -180,7 +180,7 @@ namespace Web.Enhancements.Rest
             {
                 sb.Append("  var oEvent=window.event;if(oEvent==null){if(arguments.callee.caller!=null)oEvent=arguments.callee.caller.arguments[0];}if (oEvent!=null){lastEvent=oEvent;webRestExplorer.calculateCurrentPosition(oEvent);}\n");
             }
-            sb.AppendFormat("  webRestExplorer.getDataFromServer(\"{0}", WebRestClient.GetUrlFunctionCall2(TypeConfig.AliasName, mInfo.Name, "", TypeConfig.ReplaceDotWithPathSeparator));
+            sb.AppendFormat("  webRestExplorer.getDataFromServer(\"{0}", WebRestClient.GetUrlFunctionCallWithQuery(TypeConfig.AliasName, mInfo.Name, "", TypeConfig.ReplaceDotWithPathSeparator));
             foreach (ParameterInfo pInfo in pList)
             {
                 // Values are URI-encoded at call time; parameter names are written as they are.

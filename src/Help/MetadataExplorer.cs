@@ -41,7 +41,7 @@ namespace Web.Enhancements.Rest.Help
                         continue;
 
                     string parameters = string.Join(", ", method.GetParameters().Select(p => p.ParameterType.Name + " " + p.Name).ToArray());
-                    string url = WebRestClient.GetUrlFunctionCall2(type, method.Name, "");
+                    string url = WebRestClient.GetUrlFunctionCallWithQuery(type, method.Name, "");
                     sb.AppendFormat("<li>{0}({1}): <a href=\"{2}\">{2}</a></li>\n",
                         method.Name, HttpUtility.HtmlEncode(parameters), HttpUtility.HtmlEncode(url));
                 }
