@@ -26,7 +26,7 @@ namespace Web.Enhancements.Rest
 
         /// <summary>
         /// Returns the script necessary to call the specified operation (method) with the results
-        /// passed back to the function named by the client callback name convention. <see>MethodInfoCacheItem.GetJSClientCallbackName(string operationName)</see>
+        /// passed back to the function named by the client callback name convention. <see>WebRestClient.GetJSClientDefaultCallbackName(Type type, string methodName)</see>
         /// </summary>
         /// <param name="service"></param>
         /// <param name="methodName"></param>
@@ -52,7 +52,7 @@ namespace Web.Enhancements.Rest
 
         /// <summary>
         /// Returns the script necessary to call the specified operation with the results
-        /// passed back to the function named by the client callback name convention. <see>MethodInfoCacheItem.GetJSClientCallbackName(string operationName)</see>
+        /// passed back to the function named by the client callback name convention. <see>WebRestClient.GetJSClientDefaultCallbackName(Type type, string methodName)</see>
         /// and supplies a <b>user</b> callback function script to capture and process the returned JSON data.
         /// </summary>
         /// <param name="service"></param>

@@ -30,7 +30,7 @@ namespace Web.Enhancements.Rest
         /// <para>
         /// This is fundamentally a Controller factory and execution mechanism for callable .NET instances.  
         /// The MVC3 pattern is being supported by the processing of incoming Uri from the routing engine and by 
-        /// filling the WebRestServiceContext and the MethodInfoChacheItem with parameter extraction and binding, 
+        /// filling the WebRestServiceContext and the MethodInfoCacheItem with parameter extraction and binding, 
         /// execution workflow (interception), as well as caching information.
         /// </para>
         /// </remarks>

@@ -5,12 +5,12 @@ using System.Web.UI;
 
 namespace Web.Enhancements.Rest.Templates
 {
+    /// <summary>
+    /// Selects which JavaScript output shape a script template produces.
+    /// </summary>
     [Serializable]
     public enum JavaScriptTemplateType
     {
-        /// <summary>
-        /// Selects which JavaScript output shape a script template produces.
-        /// </summary>
         BasicAlert,
         PopulateDivWithHtml
     }
