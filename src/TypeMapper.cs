@@ -147,9 +147,7 @@ namespace Web.Enhancements.Rest
         /// <returns></returns>
         public static string TranslateToType(string alias, out string assemblyName)
         {
-            string aName = "";
-            string fullTypeName = MapTypeFromAlias(alias, out aName);
-            assemblyName = (aName.Length > 0) ? aName : "";
+            string fullTypeName = MapTypeFromAlias(alias, out assemblyName);
 
             // With no mapping the alias itself is returned and the assembly name stays empty,
             // which sends the caller to assembly searching.
